@@ -607,13 +607,13 @@ namespace DAL
             SqlParameter[] paramss = {
                             new SqlParameter("@CarID",tmrm.CarID),
                             new SqlParameter("@CarType",tmrm.CarType),
-                            new SqlParameter("@SumMeasureItems",tmrm.SumMeasureItems),
-                            new SqlParameter("@GoodMeasureItems",tmrm.GoodMeasureItems),
-                            new SqlParameter("@NoGoodMeasureItems",tmrm.NoGoodMeasureItems),
-                            new SqlParameter("@RejectMeasureItems",tmrm.RejectMeasureItems),
+                            new SqlParameter("@SumMeasureItems",(object)tmrm.SumMeasureItems ?? DBNull.Value),
+                            new SqlParameter("@GoodMeasureItems",(object)tmrm.GoodMeasureItems ?? DBNull.Value),
+                            new SqlParameter("@NoGoodMeasureItems",(object)tmrm.NoGoodMeasureItems ?? DBNull.Value),
+                            new SqlParameter("@RejectMeasureItems",(object)tmrm.RejectMeasureItems ?? DBNull.Value),
                             new SqlParameter("@FPY",tmrm.FPY),
                             new SqlParameter("@MeasureDate",tmrm.MeasureDate),
-                            new SqlParameter("@Result",tmrm.Result),
+                            new SqlParameter("@Result",(object)tmrm.Result ?? DBNull.Value),
                             new SqlParameter("@Remark", tmrm.Remark)
             };
             return SQLHelper.ExecuteNonQuery(strSQL, paramss, CommandType.Text);
