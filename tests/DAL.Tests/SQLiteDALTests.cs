@@ -7,16 +7,21 @@ using Xunit;
 
 namespace DAL.Tests
 {
-    public class SQLiteDALTests
+    public class SQLiteDALTests : IDisposable
     {
         private readonly TMeasureSQLiteDAL dal = new TMeasureSQLiteDAL();
+        private readonly string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
 
         public SQLiteDALTests()
         {
             // a fresh database file from the shipped schema
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
             SQLiteHelper.connStr = "Data Source=" + file;
             SQLiteHelper.ExecuteNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema.SQLite.sql")));
+        }
+
+        public void Dispose()
+        {
+            File.Delete(file);
         }
 
         private static TMeasureResultModel Result(string carId, string date, int? result)
