@@ -60,7 +60,6 @@ namespace Example
             for (int i = 0; i < Values.Length; i++)
             {
                 sqlite.InsertTMeasureResult(results[i]);
-                measureData[i].Columns.Remove("CarType");
                 sqlite.InsertTMeasureDatabyDataTable(measureData[i]);
             }
             Print("SQLite (" + args[1] + (created ? ", created" : "") + "): results saved", sqlite.SelectTMeasureResultByTime("EXAMPLE", from, to), "CarID", "Result");
