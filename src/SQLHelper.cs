@@ -85,9 +85,9 @@ namespace DAL
         public static int ExecuteNonQuery(string cmdText, SqlParameter[] paras, CommandType ct)
         {
             int reValue = 0;
-            // The connection is never disposed or closed here, so each call leaves an open
-            // connection until it is collected.
-            using (SqlCommand cmd = new SqlCommand(cmdText, GetConn()))
+            // The connection is disposed by the using block.
+            using (SqlConnection conn = GetConn())
+            using (SqlCommand cmd = new SqlCommand(cmdText, conn))
             {
                 cmd.CommandType = ct;
                 // Parameters become owned by this command. Reusing the same SqlParameter objects
@@ -147,9 +147,10 @@ namespace DAL
         /// <returns></returns>
         public static DataSet ExecuteDs(string Sqlstr)
         {
-            // The adapter would open and close a closed connection itself. Here GetConn already
-            // opened it, and the connection is not closed by Fill.
-            using (SqlDataAdapter ds = new SqlDataAdapter(Sqlstr, GetConn()))
+            // GetConn already opened the connection, so Fill leaves it open and the using block
+            // closes it.
+            using (SqlConnection conn = GetConn())
+            using (SqlDataAdapter ds = new SqlDataAdapter(Sqlstr, conn))
             {
                 DataSet dsst = new DataSet();
                 ds.Fill(dsst);
@@ -220,9 +221,9 @@ namespace DAL
             // Returns 1 on success and -1 on failure. Failures are reported through a message box,
             // not an exception.
             int iResult = 1;
-            // The connection passed to SqlBulkCopy is not closed by it, and nothing closes it
-            // here.
-            using (SqlBulkCopy bulkCopy = new SqlBulkCopy(GetConn()))
+            // SqlBulkCopy does not close the connection passed to it; the using block does.
+            using (SqlConnection conn = GetConn())
+            using (SqlBulkCopy bulkCopy = new SqlBulkCopy(conn))
             {
                 try
                 {
@@ -257,7 +258,8 @@ namespace DAL
         {
             int iResult = 1;
             // Follows the same 1/-1 and message-box convention as InsertMeasureDataToDB.
-            using (SqlBulkCopy bulkCopy = new SqlBulkCopy(GetConn()))
+            using (SqlConnection conn = GetConn())
+            using (SqlBulkCopy bulkCopy = new SqlBulkCopy(conn))
             {
                 try
                 {
@@ -290,7 +292,8 @@ namespace DAL
 
             // Failures are only written to the console, so the caller cannot tell whether rows
             // were inserted.
-            using (SqlBulkCopy bulkCopy = new SqlBulkCopy(GetConn()))
+            using (SqlConnection conn = GetConn())
+            using (SqlBulkCopy bulkCopy = new SqlBulkCopy(conn))
             {
                 try
                 {
@@ -320,7 +323,8 @@ namespace DAL
 
             try
             {
-                using (SqlBulkCopy sqlBC = new SqlBulkCopy(GetConn()))
+                using (SqlConnection conn = GetConn())
+                using (SqlBulkCopy sqlBC = new SqlBulkCopy(conn))
                 {
                     //批量数据表名
                     sqlBC.DestinationTableName = strDBTableName;

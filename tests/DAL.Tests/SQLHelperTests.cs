@@ -70,6 +70,23 @@ namespace DAL.Tests
         }
 
         [Fact]
+        public void ConnectionsGoBackToThePool_AfterEachCall()
+        {
+            SQLHelper.connStr += ";Max Pool Size=5;Connect Timeout=3";
+            DataTable vins = Table("Id", "CarVIN");
+            vins.Rows.Add("0", "VIN009");
+
+            for (int i = 0; i < 8; i++)
+            {
+                Assert.Equal(1, SQLHelper.ExecuteNonQuery("insert into TTempSaveVIN (CarVIN) values (@CarVIN)", new[] { new SqlParameter("@CarVIN", "VIN" + i) }, CommandType.Text));
+                Assert.NotEmpty(SQLHelper.ExecuteDs("select CarVIN from TTempSaveVIN").Tables[0].Rows);
+                SQLHelper.SqlBulkCopyInsert("TTempSaveVIN", vins);
+            }
+
+            Assert.Equal(16, Count("TTempSaveVIN"));
+        }
+
+        [Fact]
         public void AFailingStatement_ReachesTheCallerAsSqlException()
         {
             Assert.Throws<SqlException>(() => SQLHelper.ExecuteNonQuery("insert into NoSuchTable (CarVIN) values ('VIN001')", CommandType.Text));
