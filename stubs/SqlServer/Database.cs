@@ -1,10 +1,13 @@
 // Part of the SQL Server stand-in (see Program.cs): the in-memory SQLite database, and the
 // translation of the T-SQL that DAL sends: "top n" / "top(n)" becomes a LIMIT, "+" next to a
-// string literal joins strings, COLLATE is ignored, "int IDENTITY(1,1) PRIMARY KEY" numbers rows,
-// "create procedure" is kept for RPC calls, and SqlBulkCopy's statements are answered.
+// string literal joins strings, "int IDENTITY(1,1) PRIMARY KEY" numbers rows, "create procedure" is
+// kept for RPC calls, and SqlBulkCopy's statements are answered. Text compares without regard to
+// case, as under SQL Server's usual CI collation, except that LIKE heeds case in a statement that
+// names a _CS_ collation.
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 
@@ -12,14 +15,20 @@ namespace SqlServerStandIn
 {
     internal sealed class Database
     {
-        /// <summary>Dates are kept as sortable text, so that string bounds compare with them.</summary>
-        private const string DateFormat = "yyyy-MM-dd HH:mm:ss.fff";
+        /// <summary>
+        /// Dates, whether sent as datetime or as text in this form, are kept as sortable text in one
+        /// form, so that they compare as dates.
+        /// </summary>
+        private const string DateFormat = "yyyy-MM-dd HH:mm:ss.FFF";
+        private static readonly Regex DateText = new Regex(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d(\.\d+)?$");
         private const RegexOptions Options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
         private static readonly Regex BulkMetadata = new Regex(@"^select @@trancount; SET FMTONLY ON select \* from (.+?) SET FMTONLY OFF", Options);
         private static readonly Regex InsertBulk = new Regex(@"^\s*insert\s+bulk\s+(\S+)", Options);
         private static readonly Regex CreateProcedure = new Regex(@"^\s*create\s+proc(?:edure)?\s+(\S+)\s.*?\bas\s+(.*)$", Options);
         private static readonly Regex Top = new Regex(@"\btop\s*\(?\s*(\d+)\s*\)?", Options);
         private static readonly Regex Collate = new Regex(@"\bCOLLATE\s+\w+", Options);
+        private static readonly Regex CaseSensitive = new Regex(@"\bCOLLATE\s+\w*_CS_", Options);
+        private static readonly Regex TextColumn = new Regex(@"\bn?(?:var)?char\s*\(\s*(?:\d+|max)\s*\)", Options);
         private static readonly Regex Identity = new Regex(@"\bint\s+IDENTITY\s*\(\s*1\s*,\s*1\s*\)\s*PRIMARY\s+KEY", Options);
         private readonly SQLiteConnection conn = new SQLiteConnection("Data Source=:memory:");
         private readonly Dictionary<string, string> procedures = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -27,7 +36,7 @@ namespace SqlServerStandIn
         public Database(string schema)
         {
             conn.Open();
-            using (SQLiteCommand cmd = new SQLiteCommand(Translate(schema), conn))
+            using (SQLiteCommand cmd = new SQLiteCommand(TextColumn.Replace(Translate(schema), "$0 COLLATE NOCASE"), conn))
                 cmd.ExecuteNonQuery();
         }
 
@@ -64,6 +73,8 @@ namespace SqlServerStandIn
         /// <summary>Runs the statements, sending each result set; returns the rows changed, or -1.</summary>
         public long Run(string sql, List<string> names, List<object> values, TdsWriter reply)
         {
+            using (SQLiteCommand like = new SQLiteCommand("PRAGMA case_sensitive_like = " + (CaseSensitive.IsMatch(sql) ? 1 : 0), conn))
+                like.ExecuteNonQuery();
             using (SQLiteCommand cmd = new SQLiteCommand(Translate(sql), conn))
             {
                 for (int i = 0; i < names.Count; i++)
@@ -195,6 +206,8 @@ namespace SqlServerStandIn
 
         private static object Bindable(object value)
         {
+            if (value is string && DateText.IsMatch((string)value))
+                value = DateTime.Parse((string)value, CultureInfo.InvariantCulture);
             return value is DateTime ? ((DateTime)value).ToString(DateFormat) : value;
         }
 

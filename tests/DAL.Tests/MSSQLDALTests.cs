@@ -14,6 +14,7 @@ namespace DAL.Tests
         {
             dal.InsertTMeasureResult(new TMeasureResultModel { CarID = carId, CarType = "SUV", SumMeasureItems = 1, GoodMeasureItems = 1, NoGoodMeasureItems = 0, RejectMeasureItems = 0, FPY = "100%", MeasureDate = date, Result = result, Remark = "" });
             DataTable dt = SQLHelperTests.Table("CarID", "CarType", "MeasPointName", "DimensionName", "NormalValue", "LowerTolVal", "UpperTolVal", "MeasureValue", "MeasureItemResult", "MeasureDate", "Remark");
+            dt.Columns["MeasureDate"].DataType = typeof(DateTime);
             for (int i = 0; i < pointValues.Length; i += 2)
                 dt.Rows.Add(carId, "SUV", pointValues[i], "X", "0", "-1", "1", pointValues[i + 1], "OK", date, "");
             dal.InsertTMeasureDatabyDataTable(dt);
@@ -53,8 +54,9 @@ namespace DAL.Tests
             SaveCar("VIN001", "2026-03-01 08:00:00", 1, "P1", "0.1", "Q2", "0.2");
             SaveCar("VIN002", "2026-03-05 08:00:00", 1, "P1", "0.3");
 
-            Assert.Equal(2, dal.SelectTMeasureDataByCarIDAndTime("VIN", "2026-03-01 00:00:00", "2026-03-02 00:00:00").Rows.Count);
-            Assert.Equal("0.2", dal.SelectTMeasureDataByCarIDAndMPN("001", "2").Rows.Cast<DataRow>().Single()["MeasureValue"]);
+            Assert.Equal(2, dal.SelectTMeasureDataByCarIDAndTime("VIN", "2026-03-01 00:00:00", "2026-03-01 08:00:00").Rows.Count);
+            Assert.Empty(dal.SelectTMeasureDataByCarIDAndMPN("001", "q2").Rows);
+            Assert.Equal("0.2", dal.SelectTMeasureDataByCarIDAndMPN("001", "Q2").Rows.Cast<DataRow>().Single()["MeasureValue"]);
             Assert.Equal("P1", dal.SelectMeasureItems("VIN", "P").Rows.Cast<DataRow>().Single()["MeasPointName"]);
             Assert.Equal(2, dal.SelectAllTMeasureResult().Rows.Count);
             Assert.Equal("VIN002", dal.SelectTMeasureResultByTime("", "2026-03-05 00:00:00", "2026-03-06 00:00:00").Rows.Cast<DataRow>().Single()["CarID"]);
@@ -125,7 +127,7 @@ namespace DAL.Tests
         {
             TRangeModel range = new TRangeModel { CarType = "SUV", RangeName = "R1", RangePoint = "P1", RangeLower = 1, RangeUpper = 2, CreateTime = "2026-03-01 08:00:00", Remark = "" };
             Assert.Equal(1, dal.InsertNewRange(range));
-            Assert.True(dal.CheckRangeNameExit("SUV", "R1"));
+            Assert.True(dal.CheckRangeNameExit("suv", "r1"));
             range.Id = Convert.ToInt32(dal.SelectAllRangeByCondition("SUV", "R").Rows[0]["Id"]);
             range.RangeUpper = 3;
             Assert.Equal(1, dal.UpdateTRange(range));
