@@ -109,14 +109,15 @@ namespace DAL
         public static DataTable ExecuteQuery(string cmdText, CommandType ct)
         {
             DataTable dt = new DataTable();
-            SqlCommand cmd = new SqlCommand(cmdText, GetConn());
-            cmd.CommandType = ct;
-
-            // CloseConnection closes the connection when the reader is disposed, but only if
-            // ExecuteReader succeeds. On an exception the connection stays open.
-            using (SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection))
+            // The using block closes the connection, also when ExecuteReader throws.
+            using (SqlConnection conn = GetConn())
+            using (SqlCommand cmd = new SqlCommand(cmdText, conn))
             {
-                dt.Load(reader);
+                cmd.CommandType = ct;
+                using (SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection))
+                {
+                    dt.Load(reader);
+                }
             }
             return dt;
         }
@@ -129,12 +130,15 @@ namespace DAL
         public static DataTable ExecuteQuery(string cmdText, SqlParameter[] paras, CommandType ct)
         {
             DataTable dt = new DataTable();
-            SqlCommand cmd = new SqlCommand(cmdText, GetConn());
-            cmd.CommandType = ct;
-            cmd.Parameters.AddRange(paras);
-            using (SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection))
+            using (SqlConnection conn = GetConn())
+            using (SqlCommand cmd = new SqlCommand(cmdText, conn))
             {
-                dt.Load(reader);
+                cmd.CommandType = ct;
+                cmd.Parameters.AddRange(paras);
+                using (SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection))
+                {
+                    dt.Load(reader);
+                }
             }
             return dt;
         }
@@ -290,8 +294,7 @@ namespace DAL
         public static void TWorkpieceListToSQLServer(DataTable InsertDT)
         {
 
-            // Failures are only written to the console, so the caller cannot tell whether rows
-            // were inserted.
+            // Failures are written to the console and rethrown to the caller.
             using (SqlConnection conn = GetConn())
             using (SqlBulkCopy bulkCopy = new SqlBulkCopy(conn))
             {
@@ -311,6 +314,7 @@ namespace DAL
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
+                    throw;
                 }
             }
         }

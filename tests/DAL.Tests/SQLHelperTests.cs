@@ -54,6 +54,9 @@ namespace DAL.Tests
             Assert.Equal("1~2", SQLHelper.ExecuteQuery("select RangeLowUpp from TRangeData", CommandType.Text).Rows[0][0]);
             Assert.Equal("A1", SQLHelper.ExecuteQuery("select WorkpiecePos from TWorkpieceList", CommandType.Text).Rows[0][0]);
             Assert.Equal("VIN009", SQLHelper.ExecuteQuery("select CarVIN from TTempSaveVIN", CommandType.Text).Rows[0][0]);
+
+            workpieces.Columns.Remove("WorkpiecePos");
+            Assert.Throws<InvalidOperationException>(() => SQLHelper.TWorkpieceListToSQLServer(workpieces));
         }
 
         [Fact]
