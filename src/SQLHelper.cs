@@ -154,11 +154,11 @@ namespace DAL
             // GetConn already opened the connection, so Fill leaves it open and the using block
             // closes it.
             using (SqlConnection conn = GetConn())
-            using (SqlDataAdapter ds = new SqlDataAdapter(Sqlstr, conn))
+            using (SqlDataAdapter adapter = new SqlDataAdapter(Sqlstr, conn))
             {
-                DataSet dsst = new DataSet();
-                ds.Fill(dsst);
-                return dsst;
+                DataSet dataSet = new DataSet();
+                adapter.Fill(dataSet);
+                return dataSet;
             }
         }
         #endregion
