@@ -233,10 +233,10 @@ namespace DAL
         public int updateMaintenceInfoEmpty()
         {
             string sql = "";
-            string strVIN = "empty";
+            string strEmpty = "empty";
             // The marker is a fixed literal, so it is not escaped; the move methods treat any
             // value containing "empty", in any case, as a free station.
-            sql = "update MaintenanceInfo set Station1PartID = '" + strVIN  + "', Station2PartID = '" + strVIN  + "', Station3PartID = '" + strVIN + "'  where Id=1";
+            sql = "update MaintenanceInfo set Station1PartID = '" + strEmpty  + "', Station2PartID = '" + strEmpty  + "', Station3PartID = '" + strEmpty + "'  where Id=1";
             return SQLiteHelper.ExecuteNonQuery(sql);
         }
 
